@@ -124,7 +124,8 @@ static int store(const char *key, const char *value)
     }
     for (line = text; *line; line += n)
     {
-        n = strcspn(line, "\n") + (line[strcspn(line, "\n")] == '\n');
+        n = strcspn(line, "\n");
+        n += line[n] == '\n';
         if (!replaced && strncmp(line, key, length) == 0 && line[length] == ' ')
             replaced = fprintf(file, "%s %s\n", key, value) > 0;
         else
