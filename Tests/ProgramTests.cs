@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace VALVINOR.Adi.Tests
@@ -58,7 +59,7 @@ namespace VALVINOR.Adi.Tests
 
             Assert.Equal(0, result.ExitCode);
             Assert.Contains("LED count: 16\n", result.Output);
-            string Matrix(string bytes) => "LED Matrix:\n" + string.Concat(System.Linq.Enumerable.Repeat(bytes + " ", 8)) + "\n";
+            string Matrix(string bytes) => "LED Matrix:\n" + string.Concat(Enumerable.Repeat(bytes + " ", 8)) + "\n";
             Assert.Contains(Matrix("55555555") + Matrix("AAAAAAAA") + Matrix("FFFFFFFF") + Matrix("00000000"), result.Output);
             Assert.Contains("panel.0.matrix.2 " + new string('0', 64) + "\n", result.Device);
         }
