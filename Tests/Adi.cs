@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace VALVINOR.Adi.Tests
 {
@@ -19,7 +20,8 @@ namespace VALVINOR.Adi.Tests
             File.Exists(Path.Combine(folder, "VALVINOR.Adi.slnx")) ? folder : FindRoot(Path.GetDirectoryName(folder.TrimEnd('/')));
 
         /// <param name="terminal">For programs that read keys: runs them under script, in a terminal.</param>
-        public static Result Run(string program, string device, string input = "", bool terminal = false)
+        /// <param name="type">Types more input after <paramref name="input"/>, given the program and the device file.</param>
+        public static Result Run(string program, string device, string input = "", bool terminal = false, Action<Process, string> type = null)
         {
             string folder = Directory.CreateTempSubdirectory("adi").FullName;
             string file = Path.Combine(folder, "device.txt");
@@ -37,12 +39,22 @@ namespace VALVINOR.Adi.Tests
 
             using var process = Process.Start(start);
             process.StandardInput.Write(input);
+            type?.Invoke(process, file);
             process.StandardInput.Close();
             if (!process.WaitForExit(60_000))
                 process.Kill(true);
             var result = new Result(process.ExitCode, process.StandardOutput.ReadToEnd().Replace("\r", ""), File.ReadAllText(file));
             Directory.Delete(folder, true);
             return result;
+        }
+
+        /// <summary>Reads the program's output until it has printed text.</summary>
+        public static void ReadUntil(Process process, string text)
+        {
+            var output = new StringBuilder();
+            int c;
+            while (!output.ToString().EndsWith(text) && (c = process.StandardOutput.Read()) >= 0)
+                output.Append((char)c);
         }
     }
 }

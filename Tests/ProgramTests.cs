@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -24,6 +25,25 @@ namespace VALVINOR.Adi.Tests
 
             Assert.Equal(0, result.ExitCode);
             Assert.Contains("USB0: enabled\nUSB1: disabled\nUSB2: enabled\nUSB3: disabled\nUSB4: disabled\n", result.Output);
+            Assert.Contains("USB1 enabled\nUSB0 disabled\nUSB1 disabled\nUSB2 disabled\nUSB3 enabled\nUSB4 enabled\n", result.Output);
+            Assert.Equal("panel.2.usb.0 0\npanel.2.usb.1 0\npanel.2.usb.2 0\npanel.2.usb.3 1\npanel.2.usb.4 1\n", result.Device);
+        }
+
+        [Fact]
+        public void UsbStateTogglesAPortAgainAfterAFailedSet()
+        {
+            var result = Adi.Run("UsbState", "panel.2.usb.0 1\npanel.2.usb.1 0\npanel.2.usb.2 1\npanel.2.usb.3 0\npanel.2.usb.4 0\n",
+                "2\n", terminal: true, type: (process, file) =>
+                {
+                    Adi.ReadUntil(process, "quit with 'q': ");
+                    File.Move(file, file + ".away");
+                    process.StandardInput.Write("1a");
+                    for (int i = 0; i < 6; i++)
+                        Adi.ReadUntil(process, "can't set USB state (error 101)");
+                    File.Move(file + ".away", file);
+                    process.StandardInput.Write("1aq");
+                });
+
             Assert.Contains("USB1 enabled\nUSB0 disabled\nUSB1 disabled\nUSB2 disabled\nUSB3 enabled\nUSB4 enabled\n", result.Output);
             Assert.Equal("panel.2.usb.0 0\npanel.2.usb.1 0\npanel.2.usb.2 0\npanel.2.usb.3 1\npanel.2.usb.4 1\n", result.Device);
         }

@@ -66,6 +66,7 @@ namespace VALVINOR.Adi
                         else
                         {
                             Console.WriteLine(string.Format("ERROR: can't set USB state (error {0})", Marshal.GetLastWin32Error()));
+                            usbState[i] = !usbState[i];
                         }
                     }
                     continue;
@@ -74,8 +75,8 @@ namespace VALVINOR.Adi
                 // ConsoleKey.D0 to D4 are consecutive enum values, so subtracting D0 gives the
                 // port index 0 to 4, which the check above guarantees.
                 int port = key - ConsoleKey.D0;
-                // The cached state is flipped before the call and kept even if setting fails, so
-                // after a failure it no longer matches the port.
+                // The cached state is flipped before the call and flipped back if setting fails, so
+                // it keeps matching the port.
                 usbState[port] = !usbState[port];
                 if (NativeMethods.AdiSetHardwareValue(HardwareValue.ADI_HW_USB0 + port, usbState[port]))
                 {
@@ -84,6 +85,7 @@ namespace VALVINOR.Adi
                 else
                 {
                     Console.WriteLine(string.Format("ERROR: can't set USB state (error {0})", Marshal.GetLastWin32Error()));
+                    usbState[port] = !usbState[port];
                 }
             }
 
