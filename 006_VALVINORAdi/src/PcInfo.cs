@@ -13,8 +13,7 @@ namespace VALVINOR.Adi
         /// </summary>
         private static int Main()
         {
-            ModuleNumber transmitterNumber;
-            VALVINOR.Adi.Interop.ModuleFactoryValue factoryValue;
+            ModuleNumber moduleNumber;
             string stringValue = null;
             uint valueUInt = 0;
             ushort valueUShort = 0;
@@ -29,11 +28,11 @@ namespace VALVINOR.Adi
                 Console.WriteLine("ERROR: invalid value");
                 return 1;
             }
-            transmitterNumber = (ModuleNumber)number;
+            moduleNumber = (ModuleNumber)number;
             string moduleName = null;
             // A failed name lookup is not an error: the slot number itself stands in as the name,
             // so slot 7 prints "Module name: 7".
-            if (!NativeMethods.AdiGetModuleName(transmitterNumber, ref moduleName))
+            if (!NativeMethods.AdiGetModuleName(moduleNumber, ref moduleName))
             {
                 // Use number as module name
                 moduleName = number.ToString();
@@ -42,8 +41,7 @@ namespace VALVINOR.Adi
 
             // stringValue is shared by all three string reads, so a failed read leaves it
             // unchanged; it is printed only on success.
-            factoryValue = ModuleFactoryValue.ModelNumber;
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref stringValue) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ModelNumber, moduleNumber, 0, ref stringValue))
             {
                 Console.WriteLine("Model number: " + stringValue);
             }
@@ -54,8 +52,7 @@ namespace VALVINOR.Adi
                 Console.WriteLine(string.Format("ERROR: can't get model number (error {0})", Marshal.GetLastWin32Error()));
             }
 
-            factoryValue = ModuleFactoryValue.HardwareRevision;
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref stringValue) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.HardwareRevision, moduleNumber, 0, ref stringValue))
             {
                 Console.WriteLine("HW revision: " + stringValue);
             }
@@ -64,8 +61,7 @@ namespace VALVINOR.Adi
                 Console.WriteLine(string.Format("ERROR: can't get hardware revision (error {0})", Marshal.GetLastWin32Error()));
             }
 
-            factoryValue = ModuleFactoryValue.SerialNumber;
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref stringValue) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.SerialNumber, moduleNumber, 0, ref stringValue))
             {
                 Console.WriteLine("Serial number: " + stringValue);
             }
@@ -74,8 +70,7 @@ namespace VALVINOR.Adi
                 Console.WriteLine(string.Format("ERROR: can't get serial number (error {0})", Marshal.GetLastWin32Error()));
             }
 
-            factoryValue = ModuleFactoryValue.VendorId;
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref valueUInt) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.VendorId, moduleNumber, 0, ref valueUInt))
             {
                 // Each ID prints as hex and decimal; a value of 255 prints as "000000FFh (255)".
                 Console.WriteLine(string.Format("Vendor ID: {0:X8}h ({1})", valueUInt, valueUInt));
@@ -85,8 +80,7 @@ namespace VALVINOR.Adi
                 Console.WriteLine(string.Format("ERROR: can't get vendor ID (error {0})", Marshal.GetLastWin32Error()));
             }
 
-            factoryValue = ModuleFactoryValue.ModuleId;
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref valueUInt) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ModuleId, moduleNumber, 0, ref valueUInt))
             {
                 Console.WriteLine(string.Format("Device ID: {0:X8}h ({1})", valueUInt, valueUInt));
             }
@@ -95,10 +89,9 @@ namespace VALVINOR.Adi
                 Console.WriteLine(string.Format("ERROR: can't get device ID (error {0})", Marshal.GetLastWin32Error()));
             }
 
-            factoryValue = ModuleFactoryValue.CompatibilityId;
             // Compatibility IDs are 16-bit, so they are read into a ushort and padded to four hex
             // digits, where the other IDs use eight.
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref valueUShort) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.CompatibilityId, moduleNumber, 0, ref valueUShort))
             {
                 Console.WriteLine(string.Format("Compat.ID: {0:X4}h ({1})", valueUShort, valueUShort));
             }
@@ -107,8 +100,7 @@ namespace VALVINOR.Adi
                 Console.WriteLine(string.Format("ERROR: Can't get compatibility ID (error {0})", Marshal.GetLastWin32Error()));
             }
 
-            factoryValue = ModuleFactoryValue.ParentModuleId;
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref valueUInt) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParentModuleId, moduleNumber, 0, ref valueUInt))
             {
                 Console.WriteLine(string.Format("Parent Device ID: {0:X8}h ({1})", valueUInt, valueUInt));
             }
@@ -117,8 +109,7 @@ namespace VALVINOR.Adi
                 Console.WriteLine(string.Format("ERROR: can't get parent device ID (error {0})", Marshal.GetLastWin32Error()));
             }
 
-            factoryValue = ModuleFactoryValue.ParentCompatibilityId;
-            if (NativeMethods.AdiGetModuleFactoryValue(factoryValue, transmitterNumber, 0, ref valueUShort) != false)
+            if (NativeMethods.AdiGetModuleFactoryValue(ModuleFactoryValue.ParentCompatibilityId, moduleNumber, 0, ref valueUShort))
             {
                 Console.WriteLine(string.Format("Parent compat.ID: {0:X4}h ({1})", valueUShort, valueUShort));
             }
