@@ -9,7 +9,7 @@ namespace VALVINOR.Adi
     {
         static int Main()
         {
-            Console.WriteLine(string.Format("Enter panel number(0 to {0}): ", 15));
+            Console.WriteLine("Enter panel number(0 to 15): ");
             byte panel;
             // The panel < 0 test can never be true for a byte; only values above 15 are rejected
             // here.

@@ -18,7 +18,7 @@ namespace VALVINOR.Adi
             uint valueUInt = 0;
             ushort valueUShort = 0;
 
-            Console.WriteLine(string.Format("Enter module number (0 to {0}): ", 15));
+            Console.WriteLine("Enter module number (0 to 15): ");
             byte number;
             // byte.TryParse rejects negatives and anything over 255, so only the upper bound of 16
             // does real work here; "16" or "-1" both end with exit code 1.
