@@ -11,7 +11,7 @@ namespace VALVINOR.Adi
         static int Main()
         {
             // Enter panel number
-            Console.WriteLine($"Enter a panel number (0 to {15}): ");
+            Console.WriteLine("Enter a panel number (0 to 15): ");
             // byte.TryParse rejects negatives and values above 255, so the "< 0" checks never
             // hold; only the upper bound narrows the range to 0..15.
             if (!byte.TryParse(Console.ReadLine(), out var panelNum) ||
@@ -78,7 +78,7 @@ namespace VALVINOR.Adi
             }
 
             // Only 0 or 1 can reach here, so any nonzero value means auto.
-            bEqAuto = autoMode == 0 ? false : true;
+            bEqAuto = autoMode != 0;
 
             if (!bEqAuto)
             {
