@@ -12,7 +12,7 @@ namespace VALVINOR.Adi {
             foreach (ModuleNumber module in Enum.GetValues(typeof(ModuleNumber))) {
                 // On failure the numeric fallback label overwrites the name; on success the value
                 // from the native call is used, since moduleName is reused across iterations.
-                if (false == NativeMethods.AdiGetModuleName(module, ref moduleName)) {
+                if (!NativeMethods.AdiGetModuleName(module, ref moduleName)) {
                     moduleName = string.Format("Module {0}", (byte) module);
                 }
 
@@ -62,7 +62,7 @@ namespace VALVINOR.Adi {
             // expected to fail the reads and print nothing.
             for (byte panel = 0; panel < 16; panel++) {
                 foreach (PanelModuleNumber module in Enum.GetValues(typeof(PanelModuleNumber))) {
-                    if (false == NativeMethods.AdiGetPanelModuleName(panel, module, ref panelModuleName)) {
+                    if (!NativeMethods.AdiGetPanelModuleName(panel, module, ref panelModuleName)) {
                         panelModuleName = string.Format("Panel {0} module {1}", panel, (byte) module);
                     }
 
