@@ -82,7 +82,7 @@ namespace VALVINOR.Adi
 
                 if (Interop.NativeMethods.AdiGetLedMatrix(layer, leds))
                 {
-                    Console.WriteLine($"LED Matrix:");
+                    Console.WriteLine("LED Matrix:");
                     for (int l = 0; l < leds.Length; l++)
                     {
                         Console.Write($"{leds[l]:X2}");
